@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DoNotDestroy : MonoBehaviour {
+    private void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class EXBall : MonoBehaviour {
+	void Shoot()
+	{
+		MasterAudio.PlaySound("se-exball-shoot");
+	}
+}
