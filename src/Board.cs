@@ -846,7 +846,7 @@ public class Board : Singleton<Board>
 		shootEvent.actTimes.Add (time);
 	}
 
-	public void MarkKillBalls (Ball[] deadBalls, int[] orders)
+	public void MarkKillBalls (Ball[] deadBalls, int[] orders = null)
 	{
 		int order = 1;
 		for (int i = 0; i < deadBalls.Length; i++)

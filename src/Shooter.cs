@@ -399,7 +399,7 @@ public class Shooter : Singleton<Shooter>
 		{
 			return;
 		}
-		if(ball.category == Ball.Category.Normal
+		if(ball.category == BallCategory.NormalBall
 		   && board.ballCounts[ball.type - 1] == 0
 		)
 		{

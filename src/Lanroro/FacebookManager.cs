@@ -140,4 +140,80 @@ namespace Lanroro
                 content = new T();            
         }
     }
+    public class FacebookManager : SingletonAuto<FacebookManager>
+    {
+        public static event System.Action<bool> onFacebookLogined;
+        public static event System.Action onFacebookLogout;
+
+        private FastSecurityFile<FacebookScoreRecordFile> file;
+
+        public FacebookScoreRecord[] friendScores
+        {
+            get { return file.content.friendScores; }
+        }
+
+        private void Awake()
+        {
+            file = new FastSecurityFile<FacebookScoreRecordFile>("facebook.bin");
+            FB.Init(() => Debug.Log("Facebook initialized"));
+        }
+
+        public void Login()
+        {
+            FB.Login("publish_actions", (result) => {
+                if (!FB.IsLoggedIn)
+                {
+                    if (onFacebookLogined != null) onFacebookLogined(false);
+                    return;
+                }
+                file.content.myId = FB.UserId;
+                QueryScores(() => {
+                    if (onFacebookLogined != null) onFacebookLogined(true);
+                });
+            });
+        }
+
+        public void Logout()
+        {
+            FB.Logout();
+            file.content.myId = null;
+            file.content.friendScores = null;
+            file.Save();
+            if (onFacebookLogout != null) onFacebookLogout();
+        }
+
+        public void ReportScore(int score)
+        {
+            if (!FB.IsLoggedIn)
+                return;
+
+            if (friendScores != null)
+                foreach (var record in friendScores)
+                    if (record.id == file.content.myId && record.score >= score)
+                        return;
+
+            var form = new Dictionary<string, string>();
+            form["score"] = score.ToString();
+            FB.API("/me/scores", Facebook.HttpMethod.POST, (result) => {
+                if (result.Error == null) QueryScores(null);
+            }, form);
+        }
+
+        private void QueryScores(System.Action onDone)
+        {
+            FB.API("/app/scores", Facebook.HttpMethod.GET, (result) => {
+                if (result.Error == null)
+                {
+                    var scores = SerializeUtils.DeserializeObjectFromJson<FacebookScoreResult>(result.Text, FacebookScoreResult.FromDict);
+                    file.content.friendScores = scores.data.ConvertAll(s => new FacebookScoreRecord { id = s.user.id, name = s.user.name, score = s.score }).ToArray();
+                    file.Save();
+                }
+                else
+                {
+                    Debug.Log("Facebook scores: " + result.Error);
+                }
+                if (onDone != null) onDone();
+            });
+        }
+    }
 }

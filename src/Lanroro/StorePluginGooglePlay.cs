@@ -136,7 +136,7 @@ namespace Lanroro
 			StoreManager._CanMakePayments += CanMakePayments;
 			StoreManager._FetchProducts += FetchProducts;
 			StoreManager._Purchase += Purchase;
-            StoreManager._RestorePurchases += RestorePurchases;
+            StoreManager._RestorePurchases += () => RestorePurchases();
 			StoreManager._CanRestore += CanRestore;
 			StoreManager._IsProductReady = (obj) => true;
 			

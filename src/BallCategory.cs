@@ -1,0 +1,10 @@
+public enum BallCategory
+{
+	NormalBall,
+	BombBall,
+	FireBall,
+	ColorBall,
+	ChainBall,
+	SmokeBall,
+	EXBall
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class Data
+{
+	public LevelInfo[] levels;
+	public BoostDesc[] boosts;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class FakeFriend
+{
+	public string name;
+	public string spriteName;
+}
