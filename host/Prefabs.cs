@@ -57,8 +57,9 @@ static class Prefabs
 		balls[2].isSensor = true;
 		balls[2].range = 20;
 
-		GameObject boost = Asset("ActiveBoost", typeof(ActiveBoost));
-		Make.Button(boost.transform, "Button_boost", boost, "OnBoostPress");
+		GameObject boost = Asset("ActiveBoost", typeof(ActiveBoost), typeof(tk2dUIItem));
+		boost.GetComponent<tk2dUIItem>().sendMessageTarget = boost;
+		boost.GetComponent<tk2dUIItem>().SendMessageOnClickMethodName = "OnBoostPress";
 		activeBoost = boost.GetComponent<ActiveBoost>();
 		activeBoost.nl_num = Make.Number(boost.transform, "NL_num");
 

@@ -7,22 +7,13 @@ using Lanroro;
 
 // The host example: does Unity's part for Bubble Puppy Shooter on the stand-ins of stubs/. It starts the game
 // server stand-in, registers the scenes, loads level 0 and reads commands, one a line, until quit or the end of input.
-static class Program
+public static class Program
 {
 	const float FrameTime = 1 / 30f;
 
 	static void Main(string[] args)
 	{
-		Player.Reset();
-		string server = GameServer.Start();
-		Player.RegisterScene("Init", () => Scenes.Init(server));
-		Player.RegisterScene("Game", () => Scenes.Game(false));
-		Player.RegisterScene("Test", () => Scenes.Game(true));
-		Prefabs.Build();
-		if (args.Length > 0 && args[0] == "Test") ConfigsBootstrapper.preLevel = 2;
-		Application.LoadLevel(0);
-		Run(1);
-
+		Start(args);
 		string line;
 		while (!Player.quit && (line = Console.ReadLine()) != null)
 		{
@@ -36,16 +27,38 @@ static class Program
 		GameServer.Stop();
 	}
 
-	static void Run(int frames)
+	// Starts the game server stand-in, registers the scenes and prefabs and loads level 0.
+	public static void Start(string[] args)
 	{
-		for (int i = 0; i < frames && !Player.quit; i++)
+		Player.Reset();
+		string server = GameServer.Start();
+		Player.RegisterScene("Init", () => Scenes.Init(server));
+		Player.RegisterScene("Game", () => Scenes.Game(false));
+		Player.RegisterScene("Test", () => Scenes.Game(true));
+		Prefabs.Build();
+		int seed = Array.IndexOf(args, "--seed");
+		if (seed >= 0) UnityEngine.Random.seed = int.Parse(args[seed + 1]);
+		if (Array.IndexOf(args, "Test") >= 0) ConfigsBootstrapper.preLevel = 2;
+		Application.LoadLevel(0);
+		Run(1);
+	}
+
+	// Runs frames; when requests to the server went out meanwhile, goes on until they are all answered.
+	public static void Run(int frames)
+	{
+		int quiet = 0;
+		bool asked = false;
+		for (int i = 0; !Player.quit && i < frames + 600; i++)
 		{
+			asked |= Player.requests > 0;
+			quiet = Player.requests > 0 ? 0 : quiet + 1;
+			if (i >= frames && (!asked || quiet > 5)) break;
 			Player.Frame(FrameTime);
-			Thread.Sleep(1);
+			if (Player.requests > 0) Thread.Sleep(10);
 		}
 	}
 
-	static void Command(string[] w)
+	public static void Command(string[] w)
 	{
 		switch (w[0])
 		{
@@ -91,7 +104,7 @@ static class Program
 	}
 
 	// An active object by name, or PARENT/NAME for one whose parent (or any ancestor) has that name.
-	static GameObject Find(string path)
+	public static GameObject Find(string path)
 	{
 		string[] parts = path.Split('/');
 		foreach (GameObject go in Player.objects.ToArray())
@@ -113,10 +126,12 @@ static class Program
 		Run(1);
 		Player.SetMouse(new Vector3(x, y, 0), true);
 		Run(2);
+		foreach (ShootRay ray in UnityEngine.Object.FindObjectsOfType<ShootRay>())
+			Console.WriteLine("  aim: " + ray.name + " length " + ray.length.ToString("0.0", CultureInfo.InvariantCulture));
 		Player.SetMouse(new Vector3(x, y, 0), false);
 	}
 
-	static void Show()
+	public static void Show()
 	{
 		foreach (GameObject go in Player.objects.ToArray())
 		{
@@ -124,10 +139,8 @@ static class Program
 			string name = (go.transform.parent != null ? go.transform.parent.name + "/" : "") + go.name;
 			tk2dTextMesh text = go.GetComponent<tk2dTextMesh>();
 			tk2dUIProgressBar bar = go.GetComponent<tk2dUIProgressBar>();
-			ShootRay ray = go.GetComponent<ShootRay>();
 			if (text != null && !string.IsNullOrEmpty(text.text)) Console.WriteLine("  " + name + ": " + text.text.Replace("\n", " "));
 			if (bar != null) Console.WriteLine("  " + name + ": " + Mathf.RoundToInt(bar.Value * 100) + "%");
-			if (ray != null) Console.WriteLine("  " + name + ": length " + ray.length.ToString("0.0", CultureInfo.InvariantCulture));
 		}
 		Board board = UnityEngine.Object.FindObjectOfType<Board>();
 		if (board != null && board.balls != null)

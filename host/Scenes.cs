@@ -70,7 +70,7 @@ static class Scenes
 
 	static Mgr_Base Menu(GameObject menu, GameObject shop)
 	{
-		GameObject baseObj = M.Obj("Base", menu.transform, typeof(Mgr_Base));
+		GameObject baseObj = M.Obj("Base", menu.transform, typeof(Mgr_Base), typeof(Mgr_QuitGame));
 		Mgr_Base mgr = baseObj.GetComponent<Mgr_Base>();
 		Transform t = baseObj.transform;
 		mgr.otm_level = M.Outline(t, "TextMesh_level");
@@ -241,6 +241,7 @@ static class Scenes
 		hud.gameWinObj = M.Off(M.Text(t, "TextMesh_stageclear", "Stage Clear!").gameObject);
 		hud.leftObj = M.Off(M.Text(t, "TextMesh_left", "10 balls left!").gameObject);
 		M.Button(t, "Button_pause", hudObj, "OnPausePress");
+		hudObj.AddComponent<Mgr_Escape>().message = "OnPausePress";
 
 		GameObject pause = M.Off(M.Obj("Pause", ui, typeof(Mgr_Pause)));
 		PausePanel(pause, menu);

@@ -44,36 +44,37 @@ public class GameHUD : Singleton<GameHUD>
 
 	public IEnumerator PlayGameStart()
 	{
-		yield return StartCoroutine(PlayBanner(gameStartObj));
+		gameStartObj.SetActive(true);
+		yield return new WaitForSeconds(1);
+		gameStartObj.SetActive(false);
 	}
 
 	public IEnumerator PlayGameWin()
 	{
-		yield return StartCoroutine(PlayBanner(gameWinObj));
+		gameWinObj.SetActive(true);
+		yield return new WaitForSeconds(1);
+		gameWinObj.SetActive(false);
 	}
 
 	public IEnumerator PlayLeftAnimation()
 	{
 		MasterAudio.PlaySound("se-timeleft");
-		yield return StartCoroutine(PlayBanner(leftObj));
-	}
-
-	IEnumerator PlayBanner(GameObject banner)
-	{
-		banner.SetActive(true);
+		leftObj.SetActive(true);
 		yield return new WaitForSeconds(1);
-		banner.SetActive(false);
+		leftObj.SetActive(false);
 	}
 
 	public IEnumerator AnimateScore(int score, bool newHighScore)
 	{
 		highScoreObj.SetActive(newHighScore);
-		yield return StartCoroutine(HOTween.To(nl_score, 0.3f, "Number", score).WaitForCompletion());
+		HOTween.To(nl_score, 0.3f, "Number", score);
+		yield break;
 	}
 
 	public IEnumerator AnimateProgress(float progress)
 	{
-		yield return StartCoroutine(HOTween.To(pb_progress, 0.3f, "Value", progress).WaitForCompletion());
+		HOTween.To(pb_progress, 0.3f, "Value", progress);
+		yield break;
 	}
 
 	public void Clear()

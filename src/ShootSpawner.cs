@@ -98,7 +98,7 @@ public class ShootSpawner : Singleton<ShootSpawner>
 	{
 		for(int i = 0; i < steps; i++)
 		{
-			int bonus = Mathf.RoundToInt(100 * (1 + game.extraBonus));
+			int bonus = Mathf.RoundToInt(50 * (1 + game.extraBonus));
 			game.ConsumeStep();
 			game.realScore += bonus;
 			game.IncScore(bonus);

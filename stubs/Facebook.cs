@@ -1,5 +1,6 @@
 // Stand-in for the Facebook SDK: a local user logs in at once; the scores API keeps the scores posted for each user
-// and answers the app's score list from them, highest first. Callbacks are made at once.
+// and answers the app's score list from them, highest first. Other users post under their own id (from their own
+// phones), the local user under "me" once logged in. Callbacks are made at once.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -43,9 +44,9 @@ public static class FB
 
 	public static void API(string query, Facebook.HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData = null)
 	{
-		if (!loggedIn) { Answer(callback, null, "not logged in"); return; }
 		string path = (query ?? "").Split('?')[0].Trim('/');
 		string[] parts = path.Split('/');
+		if (!loggedIn && (parts[0] == "me" || parts[0] == "app")) { Answer(callback, null, "not logged in"); return; }
 		if (parts.Length == 2 && parts[1] == "scores" && parts[0] == "app" && method == Facebook.HttpMethod.GET)
 		{
 			List<KeyValuePair<string, long>> list = new List<KeyValuePair<string, long>>(scores);

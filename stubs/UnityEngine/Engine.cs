@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public enum KeyCode { None, Escape }
 	public enum TextureFormat { RGB24, RGBA32 }
-	public enum SystemLanguage { Chinese, English, French, German, Italian, Japanese, Korean, Portuguese, Russian, Spanish, Unknown }
+	public enum SystemLanguage { Afrikaans, Arabic, Chinese, English, French, German, Italian, Japanese, Korean, Portuguese, Russian, Spanish, Unknown }
 
 	public static class Time
 	{

@@ -33,8 +33,9 @@ namespace UnityEngine
 		public static readonly List<string[]> alerts = new List<string[]>();
 		public static GameObject assets;
 		public static bool quit;
-		public static int errors;
+		public static int errors, requests;
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		internal static readonly List<Action> nextFrame = new List<Action>();
 		static readonly List<KeyValuePair<float, Object>> doomed = new List<KeyValuePair<float, Object>>();
 		static readonly List<string> sceneNames = new List<string>();
 		static readonly List<Action> scenes = new List<Action>();
@@ -54,7 +55,7 @@ namespace UnityEngine
 				go.destroyed = true;
 				go.components.ForEach(c => c.destroyed = true);
 			}
-			objects.Clear(); resources.Clear(); alerts.Clear(); coroutines.Clear(); doomed.Clear();
+			objects.Clear(); resources.Clear(); alerts.Clear(); coroutines.Clear(); doomed.Clear(); nextFrame.Clear();
 			sceneNames.Clear(); scenes.Clear();
 			quit = false; errors = 0; pendingLevel = -1; loadedLevel = 0; frameCount = 0; loading = 0;
 			Time.time = Time.timeSinceLevelLoad = 0;
@@ -94,6 +95,9 @@ namespace UnityEngine
 			Time.deltaTime = Time.smoothDeltaTime = deltaTime;
 			Time.time += deltaTime;
 			Time.timeSinceLevelLoad += deltaTime;
+			Action[] callbacks = nextFrame.ToArray();
+			nextFrame.Clear();
+			foreach (Action callback in callbacks) callback();
 			foreach (MonoBehaviour b in Behaviours())
 				if (b.live && !b.started) { b.started = true; Call(b, "Start"); }
 			foreach (MonoBehaviour b in Behaviours())

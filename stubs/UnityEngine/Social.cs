@@ -1,5 +1,6 @@
 // Sign-in stand-in for Unity's Social API: a local player whose Authenticate succeeds; reports made while
 // signed in succeed and are kept; the leaderboard and achievements UI prints what was reported.
+// As on a phone, the callbacks come later (on the next frame).
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -9,6 +10,7 @@ namespace UnityEngine
 	public static class Social
 	{
 		public static object Active;
+		static bool signedIn;
 		public static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
 		public static readonly Dictionary<string, double> achievements = new Dictionary<string, double>();
 		static readonly LocalUser user = new LocalUser();
@@ -18,13 +20,15 @@ namespace UnityEngine
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
 			if (user.authenticated) scores[board] = score;
-			callback(user.authenticated);
+			bool done = user.authenticated;
+			Player.nextFrame.Add(() => callback(done));
 		}
 
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
 			if (user.authenticated) achievements[achievementID] = progress;
-			callback(user.authenticated);
+			bool done = user.authenticated;
+			Player.nextFrame.Add(() => callback(done));
 		}
 
 		public static void ShowLeaderboardUI()
@@ -39,9 +43,9 @@ namespace UnityEngine
 
 		class LocalUser : ILocalUser
 		{
-			public bool authenticated { get; private set; }
+			public bool authenticated { get { return signedIn; } }
 			public string userName { get { return authenticated ? "Player" : ""; } }
-			public void Authenticate(Action<bool> callback) { authenticated = true; callback(true); }
+			public void Authenticate(Action<bool> callback) { signedIn = true; Player.nextFrame.Add(() => callback(true)); }
 		}
 	}
 

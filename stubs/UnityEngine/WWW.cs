@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -20,6 +21,7 @@ namespace UnityEngine
 
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
+			Interlocked.Increment(ref Player.requests);
 			task = Send(url, postData, headers);
 		}
 
@@ -43,6 +45,7 @@ namespace UnityEngine
 			{
 				failure = e.Message;
 			}
+			Interlocked.Decrement(ref Player.requests);
 		}
 
 		public bool isDone { get { return task.IsCompleted; } }
