@@ -50,11 +50,11 @@ public static class Program
 		bool asked = false;
 		for (int i = 0; !Player.quit && i < frames + 600; i++)
 		{
-			asked |= Player.requests > 0;
-			quiet = Player.requests > 0 ? 0 : quiet + 1;
+			asked |= Player.waiting;
+			quiet = Player.waiting ? 0 : quiet + 1;
 			if (i >= frames && (!asked || quiet > 5)) break;
 			Player.Frame(FrameTime);
-			if (Player.requests > 0) Thread.Sleep(10);
+			if (Player.waiting) Thread.Sleep(10);
 		}
 	}
 

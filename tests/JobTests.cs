@@ -249,7 +249,7 @@ public class JobTests : GameTest
 		Assert.Equal(played, MasterAudio.played.Count);
 		Assert.True(MasterAudio.PlaylistsMuted);
 		Do("tap Pause/Button_help");
-		Assert.Equal("Help", Text("help/TextMesh_help"));
+		Assert.Equal("How to play", Text("help/TextMesh_help"));
 		Do("tap Button_helpclose");
 		Do("tap Button_back");
 		Do("reply 0");

@@ -33,9 +33,10 @@ namespace UnityEngine
 		public static readonly List<string[]> alerts = new List<string[]>();
 		public static GameObject assets;
 		public static bool quit;
-		public static int errors, requests;
+		public static int errors;
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Action> nextFrame = new List<Action>();
+		internal static readonly List<WWW> downloads = new List<WWW>();
 		static readonly List<KeyValuePair<float, Object>> doomed = new List<KeyValuePair<float, Object>>();
 		static readonly List<string> sceneNames = new List<string>();
 		static readonly List<Action> scenes = new List<Action>();
@@ -55,13 +56,23 @@ namespace UnityEngine
 				go.destroyed = true;
 				go.components.ForEach(c => c.destroyed = true);
 			}
-			objects.Clear(); resources.Clear(); alerts.Clear(); coroutines.Clear(); doomed.Clear(); nextFrame.Clear();
+			objects.Clear(); resources.Clear(); alerts.Clear(); coroutines.Clear(); doomed.Clear(); nextFrame.Clear(); downloads.Clear();
 			sceneNames.Clear(); scenes.Clear();
 			quit = false; errors = 0; pendingLevel = -1; loadedLevel = 0; frameCount = 0; loading = 0;
 			Time.time = Time.timeSinceLevelLoad = 0;
 			assets = new GameObject("Assets");
 			assets.active = false;
 			assets.kept = assets.asset = true;
+		}
+
+		// Whether a WWW request of this run is still waiting for its answer.
+		public static bool waiting
+		{
+			get
+			{
+				downloads.RemoveAll(w => w.isDone);
+				return downloads.Count > 0;
+			}
 		}
 
 		public static void SetMouse(Vector3 position, bool down)

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -21,8 +20,8 @@ namespace UnityEngine
 
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
-			Interlocked.Increment(ref Player.requests);
 			task = Send(url, postData, headers);
+			Player.downloads.Add(this);
 		}
 
 		async Task Send(string url, byte[] postData, Hashtable requestHeaders)
@@ -45,7 +44,6 @@ namespace UnityEngine
 			{
 				failure = e.Message;
 			}
-			Interlocked.Decrement(ref Player.requests);
 		}
 
 		public bool isDone { get { return task.IsCompleted; } }
