@@ -96,6 +96,14 @@ public abstract class GameTest : IDisposable
 		Wait(3);
 	}
 
+	// A board where a 2 shot at (2, 1) pops three 2s and drops a 3: 60 points.
+	protected void PopThree()
+	{
+		Lay("11111111111", "22", "3");
+		Load(2);
+		ShootAt(2, 1);
+	}
+
 	protected void Load(int type)
 	{
 		Ball ball = Singleton<GameFactory>.Instance.NormalBall();

@@ -102,10 +102,8 @@ public class JobTests : GameTest
 	{
 		Boot();
 		Play();
-		Lay("11111111111", "22", "3");
-		Load(2);
 		Game.targetScore = 60;
-		ShootAt(2, 1);
+		PopThree();
 		Wait(6);
 		Assert.Equal(2, Game.stage);
 		Assert.Equal(60 + 50 * 29, Game.score);
@@ -154,10 +152,8 @@ public class JobTests : GameTest
 	{
 		Boot();
 		Play();
-		Lay("11111111111", "22", "3");
-		Load(2);
 		Game.steps = 1;
-		ShootAt(2, 1);
+		PopThree();
 		Wait(6);
 		Assert.True(Active("Settle"));
 		int adjusted = Mathf.RoundToInt(60 * 1.01f), coins = Mathf.RoundToInt(30 + adjusted / 400f);
@@ -223,9 +219,7 @@ public class JobTests : GameTest
 	{
 		Boot();
 		Play();
-		Lay("11111111111", "22", "3");
-		Load(2);
-		ShootAt(2, 1);
+		PopThree();
 		Assert.True(Active("Sprite_power1") && !Active("Sprite_power2"));
 		for (int i = 0; i < 5; i++) Singleton<Mgr_Power>.Instance.Hit();
 		Assert.NotNull(Singleton<Mgr_Power>.Instance.exBall);
@@ -391,10 +385,8 @@ public class JobTests : GameTest
 	{
 		Boot();
 		Play();
-		Lay("11111111111", "22", "3");
-		Load(2);
 		Game.steps = 1;
-		ShootAt(2, 1);
+		PopThree();
 		Wait(6);
 		int coins = User.coins, stars = User.stars;
 		Restart();

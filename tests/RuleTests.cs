@@ -101,10 +101,8 @@ public class RuleTests : GameTest
 		Boot();
 		StoreGooglePlay.signedIn = true;
 		Play();
-		Lay("11111111111", "22", "3");
-		Load(2);
 		Game.steps = 1;
-		ShootAt(2, 1);
+		PopThree();
 		Wait(12);
 		Do("tap Button_doublecoin");
 		Assert.True(SingletonAuto<StoreManager>.Instance.IsPurchased("shooter.doublegold"));
