@@ -48,7 +48,7 @@ static class Scenes
 		GameObject menu = M.Obj("Menu", ui.transform);
 		GameObject shop = Shop(ui.transform);
 		Mgr_Base mgr = Menu(menu, shop);
-		GameController controller = mgr.mGamecontroller = GameScene(ui.transform, mgr.gameObject, shop);
+		GameController controller = mgr.mGamecontroller = GameScene(ui.transform, mgr.gameObject);
 		if (test)
 		{
 			menu.SetActive(false);
@@ -160,7 +160,7 @@ static class Scenes
 		M.Button(t, "Button_close", panel, "OnClosePress");
 	}
 
-	static GameController GameScene(Transform ui, GameObject baseObj, GameObject shop)
+	static GameController GameScene(Transform ui, GameObject baseObj)
 	{
 		GameObject root = M.Obj("GameController", null, typeof(GameController));
 		GameController controller = root.GetComponent<GameController>();
