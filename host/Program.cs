@@ -50,8 +50,9 @@ public static class Program
 		bool asked = false;
 		for (int i = 0; !Player.quit && i < frames + 600; i++)
 		{
-			asked |= Player.waiting;
-			quiet = Player.waiting ? 0 : quiet + 1;
+			bool waiting = Player.waiting;
+			asked |= waiting;
+			quiet = waiting ? 0 : quiet + 1;
 			if (i >= frames && (!asked || quiet > 5)) break;
 			Player.Frame(FrameTime);
 			if (Player.waiting) Thread.Sleep(10);

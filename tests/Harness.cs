@@ -96,6 +96,15 @@ public abstract class GameTest : IDisposable
 		Wait(3);
 	}
 
+	// Signs in to the game center through the settings' leaderboard button and its alert.
+	protected void SignIn()
+	{
+		Do("tap Button_setting");
+		Do("tap Setting/Button_leaderboard");
+		Do("reply 0");
+		Wait(0.5f);
+	}
+
 	// A board where a 2 shot at (2, 1) pops three 2s and drops a 3: 60 points.
 	protected void PopThree()
 	{

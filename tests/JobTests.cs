@@ -351,10 +351,7 @@ public class JobTests : GameTest
 		SingletonAuto<GameCenter>.Instance.ReportAscScore("score", 500);
 		SingletonAuto<GameCenter>.Instance.ReportAscScore("score", 300);
 		Assert.False(Social.scores.ContainsKey("CgkI_bps_leaderboard_score"));
-		Do("tap Button_setting");
-		Do("tap Setting/Button_leaderboard");
-		Do("reply 0");
-		Wait(0.5f);
+		SignIn();
 		Assert.Equal(500, Social.scores["CgkI_bps_leaderboard_score"]);
 		Assert.Empty(GameCenter.poolFile.content.scores);
 	}

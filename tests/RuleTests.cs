@@ -127,10 +127,7 @@ public class RuleTests : GameTest
 		GameCenter.reporting = 1;
 		center.SendMessage("OnScoreReportFailed", new Dictionary<string, object> { { "id", "CgkI_bps_leaderboard_score" }, { "score", 70 }, { "asc", true } });
 		Assert.Equal(70, new FastSecurityFile<GameCenterPool>("gcdelaypool_1.2.bin").content.scores.Single().score);
-		Do("tap Button_setting");
-		Do("tap Setting/Button_leaderboard");
-		Do("reply 0");
-		Wait(0.5f);
+		SignIn();
 		Assert.Equal(70, Social.scores["CgkI_bps_leaderboard_score"]);
 		Assert.Empty(GameCenter.delayPoolFile.content.scores);
 		Assert.Empty(GameCenter.poolFile.content.scores);

@@ -91,7 +91,6 @@ namespace UnityEngine
 			asset.bytes = File.ReadAllBytes(files[0]);
 			return asset;
 		}
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object[] FindObjectsOfTypeAll(Type type) { return Player.FindAll(type, false).ToArray(); }
 	}

@@ -40,7 +40,6 @@ namespace UnityEngine
 
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
 		public override string ToString() { return string.Format("({0:0.00}, {1:0.00}, {2:0.00})", x, y, z); }
 	}
 
@@ -100,7 +99,6 @@ namespace UnityEngine
 		public static int seed { set { random = new System.Random(value); } }
 		public static float value { get { return (float)random.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (max - min) * value; }
-		public static int Range(int min, int max) { return min >= max ? min : random.Next(min, max); }
 	}
 
 	[Serializable]

@@ -145,17 +145,6 @@ namespace UnityEngine
 				if (go.transform.parent == null) Sync(go);
 		}
 
-		// Builds objects the way a scene is loaded: no Awake or OnEnable until the whole build is done.
-		public static void Build(Action build)
-		{
-			List<GameObject> before = new List<GameObject>(objects);
-			loading++;
-			try { build(); }
-			finally { loading--; }
-			foreach (GameObject go in objects.ToArray())
-				if (go.transform.parent == null && !before.Contains(go)) Sync(go);
-		}
-
 		static void Collect(GameObject go, List<GameObject> list)
 		{
 			list.Add(go);

@@ -32,8 +32,6 @@ namespace UnityEngine
 
 		internal void SetParentRaw(Transform p) { parentT = p; }
 		public Transform root { get { return parentT == null ? this : parentT.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		public Quaternion rotation
