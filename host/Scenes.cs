@@ -246,6 +246,7 @@ static class Scenes
 		GameObject pause = M.Off(M.Obj("Pause", ui, typeof(Mgr_Pause)));
 		PausePanel(pause, menu);
 		M.Button(pause.transform, "Button_back", pause, "BackToMenu");
+		M.Box<BoxCollider>(pause, new Vector3(0, 0, -5), new Vector3(100, 100, 1));
 		hud.mPauseObj = pause;
 		hud.mSettle = Settle(ui, baseObj);
 		return hud;

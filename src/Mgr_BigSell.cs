@@ -45,7 +45,7 @@ public class Mgr_BigSell:MonoBehaviour
 		string key=mBoostDesc.star>0?"Stars":"Coins";
 		int value=mBoostDesc.star>0?mBoostDesc.star:mBoostDesc.gold;
 
-		if(Lanroro.StoreManager.Instance.CanConsumeProduct(key,value))
+		if(Lanroro.StoreManager.Instance.CanConsumeProduct(key,value+(mBoostDesc.star>0?Mgr_ChooseBoost.Instance.TotalCost_Star:Mgr_ChooseBoost.Instance.TotalCost_Coin)))
 		{
 			hasChosen=true;
 			Mgr_Base.Instance.SendMessage("StartGame");

@@ -79,6 +79,7 @@ public class Mgr_BuyMoreBalls : Singleton<Mgr_BuyMoreBalls>
 
 	void OnClosePress()
 	{
+		PauseCountdown();
 		if(OnUserCancelled!=null)
 			OnUserCancelled();
 	}

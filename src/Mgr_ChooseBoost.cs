@@ -103,8 +103,8 @@ public class Mgr_ChooseBoost:Singleton<Mgr_ChooseBoost>
 		bool isToggleOn=!mChosenBoostItemList.Exists(p=>p==boostItemId);
 		if(isToggleOn)
 		{
-			bool starEnough=UserData.Instance.stars>=boostDesc.star;
-			bool goldEnough=UserData.Instance.coins>=boostDesc.gold;
+			bool starEnough=UserData.Instance.stars>=TotalCost_Star+boostDesc.star;
+			bool goldEnough=UserData.Instance.coins>=TotalCost_Coin+boostDesc.gold;
 
 			if(starEnough&&goldEnough)
 			{

@@ -27,8 +27,12 @@ public class JobTests : GameTest
 	{
 		Boot();
 		Assert.Equal(new[] { "1", "0%", "0", "20" }, new[] { "TextMesh_level", "TextMesh_levelpercent", "NL_coin", "NL_star" }.Select(n => Text("Base/" + n)));
+		User.IncExp(302);
+		User.ConsumeStars(11);
+		StoreManager.Instance.BonuseProduct("Coins", 1000);
 		Do("tap Button_play");
 		Do("tap Toggle_boost2");
+		Do("tap Toggle_boost3");
 		Assert.Contains("Coins not enough", Player.alerts[0][1]);
 		Do("reply 1");
 		Assert.True(Active("Shop"));
@@ -38,10 +42,15 @@ public class JobTests : GameTest
 		Do("tap Button_ok");
 		BoostDesc sale = Find("Frame_BigSale").GetComponent<Mgr_BigSell>().mBoostDesc;
 		Do("tap Button_yes");
+		Assert.Contains("Not enough", output.ToString());
+		Assert.True(Active("Frame_BigSale"));
+		User.BonusStars(10);
+		StoreManager.Instance.BonuseProduct("Coins", 600);
+		Do("tap Button_yes");
 		Assert.True(Active("GameController") && !Active("Menu"));
 		int[] boosts = Singleton<BoostManager>.Instance.boosts;
-		Assert.Equal(new[] { 1, 1 }, new[] { boosts[0], boosts[sale.Id - 1] });
-		Assert.Equal(20 - 5 - sale.star, User.stars);
+		Assert.Equal(new[] { 1, 1, 0, 1 }, new[] { boosts[0], boosts[1], boosts[2], boosts[sale.Id - 1] });
+		Assert.Equal(new[] { 14 - sale.star, 1100 - sale.gold }, new[] { User.stars, User.coins });
 	}
 
 	[Fact]
@@ -124,23 +133,24 @@ public class JobTests : GameTest
 		ShootAt(3, 1);
 		Assert.True(Active("BuyMoreBalls"));
 		Assert.InRange(int.Parse(Text("TextMesh_countdown")), 1, 4);
+		Do("tap BuyMoreBalls/Button_close");
+		Assert.True(Active("Settle"));
+		Wait(6);
+		Assert.Single(FlurryAgent.Instance.events, "GAME_OVER");
+		Do("tap Button_playagain");
+		Do("tap Button_ok");
+		if (Active("Frame_BigSale")) Do("tap Button_no");
+		Wait(4);
+		Lay("11111111111");
+		Game.steps = 1;
+		Load(2);
+		ShootAt(3, 1);
 		Do("tap BuyMoreBalls/Button_buy");
 		Assert.Contains("Stars not enough", Player.alerts[0][1]);
 		Do("reply 1");
 		Assert.True(Active("Shop"));
 		Do("tap Shop/Button_close");
-		Do("tap BuyMoreBalls/Button_close");
-		Assert.True(Active("Settle"));
-		Wait(6);
-		Do("tap Button_playagain");
-		Do("tap Button_ok");
-		if (Active("Frame_BigSale")) Do("tap Button_no");
-		Wait(4);
 		User.BonusStars(5);
-		Lay("11111111111");
-		Game.steps = 1;
-		Load(2);
-		ShootAt(3, 1);
 		Do("tap BuyMoreBalls/Button_buy");
 		Assert.Equal(10, Game.steps);
 		Assert.Equal(0, User.stars);
@@ -235,6 +245,9 @@ public class JobTests : GameTest
 		Boot();
 		Play();
 		Do("tap Button_pause");
+		Do("shoot 0 5");
+		Wait(2);
+		Assert.Equal("30", Text("NL_steps"));
 		Do("tap Pause/Button_sound");
 		Do("tap Pause/Button_music");
 		Assert.Equal("Sound Off", Text("TextMesh_sound"));
