@@ -1,9 +1,11 @@
 // Stand-in for the Facebook SDK: a local user logs in at once; the scores API keeps the scores posted for each user
 // and answers the app's score list from them, highest first. Other users post under their own id (from their own
-// phones), the local user under "me" once logged in. Callbacks are made at once.
+// phones), the local user under "me" once logged in. Callbacks are made at once. The session and the posted scores
+// are kept in a file in the saved-data folder: Init restores them, as the SDK and the service do after a restart.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Security.Cryptography;
 
 namespace Facebook
@@ -30,17 +32,40 @@ public static class FB
 	public static string UserId { get { return userId; } }
 	public static string AccessToken { get { return accessToken; } }
 
-	public static void Init(Action onInit) { if (onInit != null) onInit(); }
+	static string SavePath { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "fb_session.json"); } }
+
+	public static void Init(Action onInit)
+	{
+		if (File.Exists(SavePath))
+		{
+			Dictionary<string, object> saved = (Dictionary<string, object>)MiniJSON.Json.Deserialize(File.ReadAllText(SavePath));
+			userId = (string)saved["userId"];
+			accessToken = (string)saved["accessToken"];
+			loggedIn = userId != "";
+			foreach (KeyValuePair<string, object> s in (Dictionary<string, object>)saved["scores"]) scores[s.Key] = (long)s.Value;
+		}
+		if (onInit != null) onInit();
+	}
+
+	static void Save()
+	{
+		Dictionary<string, object> saved = new Dictionary<string, object>();
+		saved["userId"] = userId;
+		saved["accessToken"] = accessToken;
+		saved["scores"] = scores;
+		File.WriteAllText(SavePath, MiniJSON.Json.Serialize(saved));
+	}
 
 	public static void Login(string scope, FacebookDelegate callback)
 	{
 		loggedIn = true;
 		userId = LocalId;
 		accessToken = Convert.ToHexString(RandomNumberGenerator.GetBytes(32)).ToLowerInvariant();
+		Save();
 		Answer(callback, "{}", null);
 	}
 
-	public static void Logout() { loggedIn = false; userId = accessToken = ""; }
+	public static void Logout() { loggedIn = false; userId = accessToken = ""; Save(); }
 
 	public static void API(string query, Facebook.HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData = null)
 	{
@@ -76,6 +101,7 @@ public static class FB
 				return;
 			}
 			scores[parts[0] == "me" ? userId : parts[0]] = score;
+			Save();
 			Answer(callback, "true", null);
 		}
 		else Answer(callback, null, "unsupported request: " + method + " " + query);

@@ -394,6 +394,10 @@ public class JobTests : GameTest
 	public void Saved_data_survives_a_restart()
 	{
 		Boot();
+		FB.API("/2000002/scores", Facebook.HttpMethod.POST, r => { }, new Dictionary<string, string> { { "score", "900" } });
+		Do("tap Button_setting");
+		Do("tap Setting/Button_facebook");
+		Do("tap Setting/Button_close");
 		Play();
 		Game.steps = 1;
 		PopThree();
@@ -404,6 +408,14 @@ public class JobTests : GameTest
 		Assert.Equal(61, SingletonAuto<GameCenter>.Instance.GetPoolScore("score").score);
 		Assert.Equal(61, Singleton<FacebookTournament>.Instance.data.weekScore);
 		Assert.Equal(coins.ToString(), Text("Base/NL_coin"));
+		Play();
+		Game.steps = 1;
+		Lay("11111111111", "22", "33");
+		Load(2);
+		ShootAt(2, 1);
+		Wait(12);
+		Do("tap Button_close");
+		Assert.Equal("2000002 900 You 92", string.Join(" ", new[] { 1, 2 }.SelectMany(i => new[] { Text("WeekRecord" + i + "/TextMesh_name"), Text("WeekRecord" + i + "/TextMesh_score") })));
 	}
 
 	[Fact]

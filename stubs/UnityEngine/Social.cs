@@ -1,5 +1,5 @@
 // Sign-in stand-in for Unity's Social API: a local player whose Authenticate succeeds; reports made while
-// signed in succeed and are kept; the leaderboard and achievements UI prints what was reported.
+// signed in succeed and are kept (a leaderboard keeps the best score); the leaderboard and achievements UI prints what was reported.
 // As on a phone, the callbacks come later (on the next frame).
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ namespace UnityEngine
 
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
-			if (user.authenticated) scores[board] = score;
+			if (user.authenticated) scores[board] = scores.ContainsKey(board) ? Math.Max(scores[board], score) : score;
 			bool done = user.authenticated;
 			Player.nextFrame.Add(() => callback(done));
 		}
