@@ -105,6 +105,14 @@ public abstract class GameTest : IDisposable
 		Wait(0.5f);
 	}
 
+	// Logs in to Facebook through the settings' button.
+	protected void FacebookLogin()
+	{
+		Do("tap Button_setting");
+		Do("tap Setting/Button_facebook");
+		Do("tap Setting/Button_close");
+	}
+
 	// A board where a 2 shot at (2, 1) pops three 2s and drops a 3: 60 points.
 	protected void PopThree()
 	{

@@ -323,9 +323,7 @@ public class JobTests : GameTest
 		Assert.Contains("left", Text("TextMesh_lefttime"));
 		FB.API("/2000002/scores", Facebook.HttpMethod.POST, r => { }, new Dictionary<string, string> { { "score", "900" } });
 		Plays("2000002", 3);
-		Do("tap Button_setting");
-		Do("tap Setting/Button_facebook");
-		Do("tap Setting/Button_close");
+		FacebookLogin();
 		Wait(1);
 		Assert.Equal("2000002", Text("WeekRecord1/TextMesh_name"));
 		Assert.Equal("0/10", Text("TextMesh_awardProgress"));
@@ -373,9 +371,7 @@ public class JobTests : GameTest
 	public void Facebook_login_syncs_plays_with_the_game_server_and_posts_scores()
 	{
 		Boot();
-		Do("tap Button_setting");
-		Do("tap Setting/Button_facebook");
-		Do("tap Setting/Button_close");
+		FacebookLogin();
 		Wait(1);
 		Assert.Equal(FB.UserId, Singleton<FacebookTournament>.Instance.data.userId);
 		Play();
@@ -395,9 +391,7 @@ public class JobTests : GameTest
 	{
 		Boot();
 		FB.API("/2000002/scores", Facebook.HttpMethod.POST, r => { }, new Dictionary<string, string> { { "score", "900" } });
-		Do("tap Button_setting");
-		Do("tap Setting/Button_facebook");
-		Do("tap Setting/Button_close");
+		FacebookLogin();
 		Play();
 		Game.steps = 1;
 		PopThree();

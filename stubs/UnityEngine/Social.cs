@@ -1,5 +1,6 @@
 // Sign-in stand-in for Unity's Social API: a local player whose Authenticate succeeds; reports made while
-// signed in succeed and are kept (a leaderboard keeps the best score); the leaderboard and achievements UI prints what was reported.
+// signed in succeed and are kept (a leaderboard keeps the best score); the leaderboard and achievements UI
+// prints what was reported.
 // As on a phone, the callbacks come later (on the next frame).
 using System;
 using System.Collections.Generic;
