@@ -281,9 +281,9 @@ static class Scenes
 		M.Button(t, "Button_close", settle, "OnClosePress");
 		mgr.mExpsTarget = M.Obj("ExpTarget", t).transform;
 		mgr.mCoinsTarget = M.Obj("CoinTarget", t).transform;
-		mgr.mExpsTrans = new Transform[5];
-		mgr.mCoinsTrans = new Transform[5];
-		for (int i = 0; i < 5; i++)
+		mgr.mExpsTrans = new Transform[4];
+		mgr.mCoinsTrans = new Transform[4];
+		for (int i = 0; i < 4; i++)
 		{
 			mgr.mExpsTrans[i] = M.Sprite(t, "Exp" + (i + 1), "icon_exp").transform;
 			mgr.mCoinsTrans[i] = M.Sprite(t, "Coin" + (i + 1), "icon_gold_s").transform;

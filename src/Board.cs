@@ -200,7 +200,9 @@ public class Board : Singleton<Board>
 			{
 				if (balls[y][x] != null)
 				{
-					UpdateBall(balls[y][x], x, y);
+					Ball ball = balls[y][x];
+					balls[y][x] = null;
+					UpdateBall(ball, x, y + shift);
 				}
 			}
 		}

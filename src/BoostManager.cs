@@ -99,7 +99,7 @@ public class BoostManager : Singleton<BoostManager>
 		ActiveBoost b = GetActiveBoost(Id);
 		if(b != null)
 		{
-			if(!b.ball.attackerPrefab.AutoActive() && shooter.ball.category == BallCategory.EXBall) return;
+			if(!b.ball.attackerPrefab.AutoActive() && shooter.ball != null && shooter.ball.category == BallCategory.EXBall) return;
 			
 			if(replacedBall != null && !b.ball.attackerPrefab.AutoActive())
 			{

@@ -80,9 +80,14 @@ public class EasySerializer {
 
         var formatter = new BinaryFormatter();
         formatter.Binder = new VersionDeserializationBinder();
-        var obj = formatter.Deserialize(s);
-        s.Close();
-        return obj;
+        try
+        {
+            return formatter.Deserialize(s);
+        }
+        finally
+        {
+            s.Close();
+        }
     }
 
     private static void SetEnvironmentVariables()

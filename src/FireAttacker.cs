@@ -63,7 +63,7 @@ public class FireAttacker : Attacker
 					else
 					{
 						Wall wall = r.collider.GetComponent<Wall>();
-						if(wall != null)
+						if(wall != null && r.distance > 0)
 						{
 							if(!hitWall || hitResult.distance > r.distance)
 							{

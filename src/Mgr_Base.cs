@@ -176,6 +176,7 @@ public class Mgr_Base:Singleton<Mgr_Base>
 	void Clear()
 	{
 		chooseBoostList=null;
+		mBigSaleMgr.hasChosen=false;
 		mChooseBoostMgr.gameObject.SetActive(false);
 		mBigSaleMgr.gameObject.SetActive(false);
 		mWeeklyRecordObj.SetActive(false);

@@ -197,7 +197,7 @@ public class Mgr_Settle : MonoBehaviour {
 		}
 		
 		IEnumerator ShowExpIncoming () {
-				for ( int i = 0; i < 5; ++ i ) {
+				for ( int i = 0; i < 4; ++ i ) {
 						mExpsTrans[i].transform.localScale = new Vector3(1.5f, 1.5f, 1);
 						HOTween.To(mExpsTrans[i], 0.5f, new TweenParms().Prop("position", mExpsTarget.position ).Ease(EaseType.EaseInSine));
 						yield return new WaitForSeconds(0.2f);
@@ -214,7 +214,7 @@ public class Mgr_Settle : MonoBehaviour {
 		IEnumerator ShowCoinIncoming () {
 				MasterAudio.PlaySound("se-pay");
 				Vector3 targetPos = new Vector3( mCoinsTarget.position.x, mCoinsTarget.position.y, -4.1f ); 
-				for ( int i = 0; i < 5; ++ i ) {
+				for ( int i = 0; i < 4; ++ i ) {
 						mCoinsTrans[i].localScale = new Vector3(1.5f, 1.5f, 1);
 						HOTween.To(mCoinsTrans[i], 0.5f, new TweenParms().Prop("position", targetPos ).Ease(EaseType.EaseInSine));
 						yield return new WaitForSeconds(0.2f);

@@ -64,7 +64,8 @@ public class Mgr_WeekRecordItem:MonoBehaviour
 		tm_rank.gameObject.SetActive(mWeeklyRecord.rank>3);
 		if(tm_rank.gameObject.activeInHierarchy)
 		{
-			tm_rank.text=mWeeklyRecord.rank+"th";
+			int last=mWeeklyRecord.rank%10;
+			tm_rank.text=mWeeklyRecord.rank+(last>=1&&last<=3&&mWeeklyRecord.rank%100/10!=1?new string[]{"st","nd","rd"}[last-1]:"th");
 		}
 
 		if(mWeeklyRecord.isMe)

@@ -423,6 +423,7 @@ public class UserData :SingletonAuto<UserData>
 		info.reviewing = true;
 		file.Save ();
 		ShareManager.Instance.RateApp();
+		ShareManager.onRateDone -= OnRateDone;
 		ShareManager.onRateDone += OnRateDone;
 	}
 	

@@ -8,7 +8,7 @@ public class Utils
 		for (int n = 0; n < array.Length; n++)
 		{
 			T tmp = array[n];
-			int r = RandomRange(0, array.Length - 1);
+			int r = RandomRange(n, array.Length - 1);
 			array[n] = array[r];
 			array[r] = tmp;
 		}
@@ -18,7 +18,7 @@ public class Utils
 		for (int n = 0; n < array.Count; n++)
 		{
 			T tmp = array[n];
-			int r = RandomRange(0, array.Count - 1);
+			int r = RandomRange(n, array.Count - 1);
 			array[n] = array[r];
 			array[r] = tmp;
 		}

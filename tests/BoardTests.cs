@@ -45,6 +45,15 @@ public class BoardTests : GameTest
 	}
 
 	[Fact]
+	public void Shifting_pushes_every_ball_down_and_empties_the_top_rows()
+	{
+		Setup("1111111111.", "2222222222", "33333333333");
+		Board.ShiftBalls(2);
+		Assert.Equal(new[] { "...........", "...........", "1111111111.", "2222222222.", "33333333333" }, Enumerable.Range(0, 5).Select(Row));
+		Assert.Equal(4, Board.balls[4][10].y);
+	}
+
+	[Fact]
 	public void Dig_follows_one_colour_through_color_balls_counting_depth()
 	{
 		Setup("11111111111", "2222.3333");

@@ -199,6 +199,10 @@ public class JobTests : GameTest
 		Do("tap ActiveBoost4");
 		Assert.Equal(BallCategory.NormalBall, Shooter.ball.category);
 		Assert.Equal("2", Text("ActiveBoost4/NL_num"));
+		Do("shoot 0 5");
+		Do("tap ActiveBoost4");
+		Assert.Equal("2", Text("ActiveBoost4/NL_num"));
+		Wait(2);
 		Lay("11111111111", "2222222222", "33333333333");
 		Do("tap ActiveBoost4");
 		ShootAt(5, 3);
