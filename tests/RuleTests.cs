@@ -187,6 +187,14 @@ public class RuleTests : GameTest
 		probe.Start();
 		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
+		LanroroClient client = Singleton<LanroroClient>.Instance;
+		client.server = url;
+		bool done = false;
+		ClientRequest first = new ClientRequest();
+		first.url = "/a";
+		first.onDone += www => done = true;
+		client.EnqueueRequest(first);
+		Wait(1);
 		HttpListener server = new HttpListener();
 		server.Prefixes.Add(url + "/");
 		server.Start();
@@ -202,13 +210,6 @@ public class RuleTests : GameTest
 				context.Response.Close();
 			}
 		}).Start();
-		LanroroClient client = Singleton<LanroroClient>.Instance;
-		client.server = url;
-		bool done = false;
-		ClientRequest first = new ClientRequest();
-		first.url = "/a";
-		first.onDone += www => done = true;
-		client.EnqueueRequest(first);
 		Wait(3);
 		Wait(3);
 		Assert.True(done);
@@ -265,6 +266,8 @@ public class RuleTests : GameTest
 		Assert.Equal("How to play", LocalizationManager.Localize("Help"));
 		Assert.Equal("Quit?", LocalizationManager.Localize("Confirm Exit?"));
 		Assert.Equal("Sound On", LocalizationManager.Localize("Sound On"));
+		SingletonAuto<LocalizationManager>.Instance.currentLanguage = SystemLanguage.French;
+		Assert.Equal("Help", LocalizationManager.Localize("Help"));
 	}
 
 	[Fact]
@@ -276,7 +279,6 @@ public class RuleTests : GameTest
 		Assert.Contains("play.google.com", (string)Share("share_1.0", false)["share_link"]);
 		Share("share_0.9", true);
 		Assert.True(Player.quit);
-		Player.errors = 0; // Setup goes on without content after Quit, as on a phone, and fails there
 	}
 
 	static Dictionary<string, object> Share(string config, bool saved)

@@ -33,6 +33,8 @@ namespace Lanroro
             ready = false;
 
             ReadConfig1();
+            while (content == null)
+                yield return null;
             Setup();
             ready = true;
 

@@ -225,6 +225,7 @@ namespace Lanroro
 			if (reporting > 0) return;
 
 			if (needMerge) MergePool();
+			if (reporting > 0) return;
 			
 			if (poolFile.content.scores.Count > 0)
 			{

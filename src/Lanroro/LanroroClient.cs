@@ -61,7 +61,7 @@ namespace Lanroro
         {
             Hashtable headers = new Hashtable();
             headers.Add("Content-Type", "application/json");
-            request.data["n_token"] = token;
+            request.data["n_token"] = token ?? string.Empty;
             request.data["n_sign"] = GetSign();
             byte[] data = null;
             if (request.data != null)
@@ -78,7 +78,7 @@ namespace Lanroro
             www.responseHeaders.TryGetValue("N_TOKEN", out token);
             www.responseHeaders.TryGetValue("N_SECRET", out secret);
 
-            if (string.IsNullOrEmpty(token))
+            if (string.IsNullOrEmpty(token) && string.IsNullOrEmpty(www.error))
             {
                 Clear();
                 yield break;

@@ -54,9 +54,11 @@ public class LocalizationManager : SingletonAuto<LocalizationManager> {
 		else
 		{
 			var defaultLanguage = Application.systemLanguage;
+#if UNITY_ANDROID && !UNITY_EDITOR
 			var utilsClass = new AndroidJavaClass("com.lanroro.libs.Utils");
 			var language = utilsClass.CallStatic<string>("getLanguage");
 			if (language == "zh") defaultLanguage = SystemLanguage.Chinese;
+#endif
 			currentLanguage = defaultLanguage;
 		}
 
@@ -74,6 +76,7 @@ public class LocalizationManager : SingletonAuto<LocalizationManager> {
 	public string Get (string key)
 	{
 		string ret = null;
+		if (mDictionary == null) return key;
 		if (mDictionary.TryGetValue(key + " Mobile", out ret))
 		{
 			return ret;

@@ -68,6 +68,7 @@ namespace Lanroro
             }
             else
             {
+                musicMuted = MasterAudio.PlaylistsMuted;
                 TapjoyPlugin.ShowOffers();
             }
         }

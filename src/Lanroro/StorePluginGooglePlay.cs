@@ -16,7 +16,7 @@ namespace Lanroro
 			StoreManager._CanMakePayments += CanMakePayments;
 			StoreManager._FetchProducts += FetchProducts;
 			StoreManager._Purchase += Purchase;
-            StoreManager._RestorePurchases += RestorePurchases;
+            StoreManager._RestorePurchases += () => RestorePurchases();
 			StoreManager._CanRestore += CanRestore;
 			StoreManager._IsProductReady = (obj) => true;
 			
@@ -68,7 +68,7 @@ namespace Lanroro
 		}
 		
         public static void RestorePurchases(string token = null) {
-            restoredProducts = new List<string>();
+            if (token == null) restoredProducts = new List<string>();
 
             StoreGooglePlay.QueryPurchases (token, (GooglePurchases purchases) => {
                 if (purchases != null) {
@@ -103,6 +103,8 @@ namespace Lanroro
                                 if (result) {
 									restoredProducts.Add(id);
 									ReconsumePurchases();
+								} else {
+									GameObject.Find (target).SendMessage ("OnRestoredError", string.Empty);
 								}
                             })) {
 								return ;
@@ -188,7 +190,7 @@ namespace Lanroro
 		}
 		
         public static void RestorePurchases(string token = null) {
-            restoredProducts = new List<string>();
+            if (token == null) restoredProducts = new List<string>();
 
             StoreGooglePlay.QueryPurchases (token, (GooglePurchases purchases) => {
                 if (purchases != null) {
@@ -223,6 +225,8 @@ namespace Lanroro
                                 if (result) {
 									restoredProducts.Add(id);
 									ReconsumePurchases();
+								} else {
+									GameObject.Find (target).SendMessage ("OnRestoredError", string.Empty);
 								}
                             })) {
 								return ;
