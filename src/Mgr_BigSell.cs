@@ -53,7 +53,7 @@ public class Mgr_BigSell:MonoBehaviour
 		}
 		else
 		{
-			ElteMex.ShowMessage(string.Empty,"Not enough "+key,"OK");
+			NativeUtils.ShowMessage(string.Empty,"Not enough "+key,"OK");
 			hasChosen=false;
 		}
 	}

@@ -95,7 +95,7 @@ public class Mgr_BuyMoreBalls : Singleton<Mgr_BuyMoreBalls>
 		}
 		else
 		{
-			ElteMex.ShowAlert(string.Empty,"Stars not enough, buy some ?","Cancel","OK","BuyMoreBalls","Confirm");
+			NativeUtils.ShowAlert(string.Empty,"Stars not enough, buy some ?","Cancel","OK","BuyMoreBalls","Confirm");
 		}
 
 	}

@@ -125,7 +125,7 @@ public class Mgr_ChooseBoost:Singleton<Mgr_ChooseBoost>
 					Debug.Log("Coins not enough, go to shop store page");
 					detail=Lanroro.LocalizationManager.Localize("Your Coins not enough, buy some ?");
 				}
-				ElteMex.ShowAlert("Alert",detail,Lanroro.LocalizationManager.Localize("Cancel"),Lanroro.LocalizationManager.Localize("OK"),"Frame_ChooseBoost","GoToShop");
+				NativeUtils.ShowAlert("Alert",detail,Lanroro.LocalizationManager.Localize("Cancel"),Lanroro.LocalizationManager.Localize("OK"),"Frame_ChooseBoost","GoToShop");
 				GetToggleObjByBoostId(boostItemId).GetComponent<tk2dUIToggleButton>().IsOn=false;
 			}
 		}

@@ -70,7 +70,7 @@ public class Mgr_Pause : MonoBehaviour {
 		
 		void BackToMenu () {
 				print ("back to Menu");
-				ElteMex.ShowAlert(string.Empty, LocalizationManager.Localize("Back to main menu will lose the unfinished progress, are you sure?"), LocalizationManager.Localize("No"), LocalizationManager.Localize("Yes"), "Pause", "ConfirmReply" );
+				NativeUtils.ShowAlert(string.Empty, LocalizationManager.Localize("Back to main menu will lose the unfinished progress, are you sure?"), LocalizationManager.Localize("No"), LocalizationManager.Localize("Yes"), "Pause", "ConfirmReply" );
 				
 		}
 		

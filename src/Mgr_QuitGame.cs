@@ -13,7 +13,7 @@ public class Mgr_QuitGame : MonoBehaviour {
 						
 				if (Input.GetKeyDown(KeyCode.Escape)) {
 						
-						ElteMex.ShowAlert( LocalizationManager.Localize("Confirm Exit?"),  LocalizationManager.Localize("Do you want to quit the game?"), LocalizationManager.Localize("Okay"), LocalizationManager.Localize("Cancel"), gameObject.name, "QuitGame" );
+						NativeUtils.ShowAlert( LocalizationManager.Localize("Confirm Exit?"),  LocalizationManager.Localize("Do you want to quit the game?"), LocalizationManager.Localize("Okay"), LocalizationManager.Localize("Cancel"), gameObject.name, "QuitGame" );
 				}
 				
 				

@@ -42,7 +42,7 @@ public class Mgr_Shop : Singleton<Mgr_Shop>
 		}
 		else
 		{
-			ElteMex.ShowMessage(string.Empty, LocalizationManager.Localize("Not enough coins"), LocalizationManager.Localize("OK"));
+			NativeUtils.ShowMessage(string.Empty, LocalizationManager.Localize("Not enough coins"), LocalizationManager.Localize("OK"));
 		}
 	}
 

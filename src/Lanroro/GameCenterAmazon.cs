@@ -57,7 +57,7 @@ public class GameCenterAmazon
 	{
 		if (!AGSClient.IsServiceReady())
 		{
-			ElteMex.ShowMessage("Error", "GameCircle's not ready.", "Cancel");
+			NativeUtils.ShowMessage("Error", "GameCircle's not ready.", "Cancel");
 			return;
 		}
 
@@ -68,7 +68,7 @@ public class GameCenterAmazon
 	{
 		if (!AGSClient.IsServiceReady())
 		{
-			ElteMex.ShowMessage("Error", "GameCircle's not ready.", "Cancel");
+			NativeUtils.ShowMessage("Error", "GameCircle's not ready.", "Cancel");
 			return;
 		}
 

@@ -58,7 +58,7 @@ public class GameCenterPlayGame
 		}
 		else
 		{
-			ElteMex.ShowAlert(string.Empty,
+			NativeUtils.ShowAlert(string.Empty,
 				"Sign in with Google to view achievements and challenges with your friends!",
 				"OK",
 				"Cancel",
@@ -75,7 +75,7 @@ public class GameCenterPlayGame
 		}
 		else
 		{
-			ElteMex.ShowAlert(string.Empty,
+			NativeUtils.ShowAlert(string.Empty,
 				"Sign in with Google to view achievements and challenges with your friends!",
 				"OK",
 				"Cancel",

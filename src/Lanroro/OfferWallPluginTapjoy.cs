@@ -35,15 +35,15 @@ namespace Lanroro
             TapjoyPlugin.RequestTapjoyConnect((string)config["appId"], (string)config["appSecret"]);
             TapjoyPlugin.getFullScreenAdSucceeded += () =>
                 {
-                    ElteMex.HideProgressHUD();
+                    NativeUtils.HideProgressHUD();
                     musicMuted = MasterAudio.PlaylistsMuted;
                     MasterAudio.PlaylistsMuted = true;
                     TapjoyPlugin.ShowFullScreenAd();
                 };
             TapjoyPlugin.getFullScreenAdFailed += () =>
                 {
-                    ElteMex.HideProgressHUD();
-                    ElteMex.ShowMessage("Error", "There is no Ad available!", "Cancel");
+                    NativeUtils.HideProgressHUD();
+                    NativeUtils.ShowMessage("Error", "There is no Ad available!", "Cancel");
                 };
 
             if (config.ContainsKey("direct"))
@@ -63,7 +63,7 @@ namespace Lanroro
         {
             if (directPlay)
             {
-                ElteMex.ShowProgressHUD();
+                NativeUtils.ShowProgressHUD();
                 TapjoyPlugin.GetFullScreenAd();
             }
             else

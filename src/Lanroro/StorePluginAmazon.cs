@@ -17,8 +17,8 @@ namespace Lanroro
 			StoreManager._CanRestore += CanRestore;
 			StoreManager._IsProductReady += (obj) => true;
 			
-			StoreFetchProductsTransaction.onStart += ElteMex.ShowProgressHUD;
-            StoreFetchProductsTransaction.onEnd += ElteMex.HideProgressHUD;
+			StoreFetchProductsTransaction.onStart += NativeUtils.ShowProgressHUD;
+            StoreFetchProductsTransaction.onEnd += NativeUtils.HideProgressHUD;
 		}
 		
 		// SetupStore

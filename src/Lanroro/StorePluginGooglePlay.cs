@@ -20,8 +20,8 @@ namespace Lanroro
 			StoreManager._CanRestore += CanRestore;
 			StoreManager._IsProductReady = (obj) => true;
 			
-			StoreFetchProductsTransaction.onStart += ElteMex.ShowProgressHUD;
-            StoreFetchProductsTransaction.onEnd += ElteMex.HideProgressHUD;
+			StoreFetchProductsTransaction.onStart += NativeUtils.ShowProgressHUD;
+            StoreFetchProductsTransaction.onEnd += NativeUtils.HideProgressHUD;
         }
 		
 		public static void SetupStore() {
@@ -142,8 +142,8 @@ namespace Lanroro
 			StoreManager._CanRestore += CanRestore;
 			StoreManager._IsProductReady = (obj) => true;
 			
-			StoreFetchProductsTransaction.onStart += ElteMex.ShowProgressHUD;
-            StoreFetchProductsTransaction.onEnd += ElteMex.HideProgressHUD;
+			StoreFetchProductsTransaction.onStart += NativeUtils.ShowProgressHUD;
+            StoreFetchProductsTransaction.onEnd += NativeUtils.HideProgressHUD;
         }
 		
 		public static void SetupStore() {

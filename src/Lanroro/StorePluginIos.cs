@@ -16,14 +16,14 @@ namespace Lanroro
 			StoreManager._Purchase += Purchase;
 			StoreManager._RestorePurchases += Restore;
 			
-			StoreFetchProductsTransaction.onStart += ElteMex.ShowProgressHUD;
-            StoreFetchProductsTransaction.onEnd += ElteMex.HideProgressHUD;
+			StoreFetchProductsTransaction.onStart += NativeUtils.ShowProgressHUD;
+            StoreFetchProductsTransaction.onEnd += NativeUtils.HideProgressHUD;
 			
-			StorePurchaseTransaction.onStart += ElteMex.ShowProgressHUD;
-            StorePurchaseTransaction.onEnd += ElteMex.HideProgressHUD;
+			StorePurchaseTransaction.onStart += NativeUtils.ShowProgressHUD;
+            StorePurchaseTransaction.onEnd += NativeUtils.HideProgressHUD;
 			
-			StoreRestoreTransaction.onStart += ElteMex.ShowProgressHUD;
-            StoreRestoreTransaction.onEnd += ElteMex.HideProgressHUD;
+			StoreRestoreTransaction.onStart += NativeUtils.ShowProgressHUD;
+            StoreRestoreTransaction.onEnd += NativeUtils.HideProgressHUD;
 		}
 		
 		// SetupStore

@@ -11,7 +11,7 @@ public class StorePurchaseTransaction : MonoBehaviour {
 		
 		public static void NewTransaction(string identifier, System.Action<string> successHandler, System.Action<string, string> errorHandler) {
 			if (StoreManager.Instance.CanMakePayments() == false) {
-				ElteMex.ShowMessage(LocalizationManager.Localize("In-App Purchasing disabled"),
+				NativeUtils.ShowMessage(LocalizationManager.Localize("In-App Purchasing disabled"),
 				                  	LocalizationManager.Localize("Check your settings and try again later."),
 				                  	LocalizationManager.Localize("Cancel"));
 				return;
@@ -78,7 +78,7 @@ public class StorePurchaseTransaction : MonoBehaviour {
 				onFail(identifier, error);
 			}
 			EndTransaction();
-			ElteMex.ShowMessage(LocalizationManager.Localize("Products Request Failed"), error, LocalizationManager.Localize("Cancel"));
+			NativeUtils.ShowMessage(LocalizationManager.Localize("Products Request Failed"), error, LocalizationManager.Localize("Cancel"));
 		}
 		
 		void OnPurchased(string id)
@@ -90,7 +90,7 @@ public class StorePurchaseTransaction : MonoBehaviour {
 				onSuccess(this.identifier);
 			}
 			EndTransaction();
-			ElteMex.ShowMessage(LocalizationManager.Localize("Thank you!"),
+			NativeUtils.ShowMessage(LocalizationManager.Localize("Thank you!"),
 			                  	LocalizationManager.Localize("Payment Transaction Succeeded."),
 			                  	LocalizationManager.Localize("Okay"));
 		}
@@ -104,7 +104,7 @@ public class StorePurchaseTransaction : MonoBehaviour {
 			
 			EndTransaction();
 			if (!string.IsNullOrEmpty(error))
-				ElteMex.ShowMessage(LocalizationManager.Localize("Payment Transaction Failed"), error, LocalizationManager.Localize("Cancel"));
+				NativeUtils.ShowMessage(LocalizationManager.Localize("Payment Transaction Failed"), error, LocalizationManager.Localize("Cancel"));
 		}
 	}
 }

@@ -16,7 +16,7 @@ public class StoreRestoreTransaction : MonoBehaviour {
 		/// <param name="errorHandler">Error handler. It will be called on failed Transaction. It can be NULL.</param>
 		public static void NewTransaction(System.Action successHandler, System.Action<string> errorHandler) {
 			if (!StoreManager.Instance.CanMakePayments()) {
-				ElteMex.ShowMessage(LocalizationManager.Localize("In-App Purchasing disabled"),
+				NativeUtils.ShowMessage(LocalizationManager.Localize("In-App Purchasing disabled"),
 				                  	LocalizationManager.Localize("Check your settings and try again later"),
 				                  	LocalizationManager.Localize("Cancel"));
 				
@@ -64,7 +64,7 @@ public class StoreRestoreTransaction : MonoBehaviour {
 				onSuccess();
 			};
 			EndTransaction();
-			ElteMex.ShowMessage(LocalizationManager.Localize("Restore Transactions Succeeded"),
+			NativeUtils.ShowMessage(LocalizationManager.Localize("Restore Transactions Succeeded"),
 			                  	string.Empty,
 			                  	LocalizationManager.Localize("Okay"));
 		}
@@ -74,7 +74,7 @@ public class StoreRestoreTransaction : MonoBehaviour {
 				onFail(error);
 			
 			EndTransaction();
-			ElteMex.ShowMessage(LocalizationManager.Localize("Restore Transactions Failed"), error, LocalizationManager.Localize("Cancel"));
+			NativeUtils.ShowMessage(LocalizationManager.Localize("Restore Transactions Failed"), error, LocalizationManager.Localize("Cancel"));
 		}
 	}
 }

@@ -3,7 +3,7 @@ using System;
 using Lanroro;
 using System.Security.Cryptography;
 
-public class ElteMex: MonoBehaviour
+public class NativeUtils: MonoBehaviour
 {
     public static void ShowProgressHUD()
     {
