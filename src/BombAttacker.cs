@@ -35,7 +35,7 @@ public class BombAttacker : Attacker
 				for(int dx = -1; dx <= 1; dx++)
 				{
 					if(dy == 0) continue;
-					Vector3 gridPos = (Vector3)board.GetNearGrid(x, y, dx, dy);
+					Vector3 gridPos = board.GetNearGrid(x, y, dx, dy);
 					int nx = (int)gridPos.x;
 					int ny = (int)gridPos.y;
 					
