@@ -7,7 +7,7 @@ using Lanroro;
 using UnityEngine;
 using Xunit;
 
-// One test a job (../shared/DESIGN.md section 7), played through the host's scenes and commands.
+// One test a job of the game, played through the host's scenes and commands.
 public class JobTests : GameTest
 {
 	[Fact]
